@@ -1,0 +1,19 @@
+# 构建: C 替身(gcc) 与 .NET 解决方案, 全部输出到 bin\; make test 再运行 xunit 测试
+BIN := bin
+NATIVE := $(BIN)/libkernel32.so
+
+.PHONY: all build test clean
+all: build
+
+$(BIN)/libkernel32.so: stubs/kernel32/kernel32.c
+	mkdir -p $(BIN)
+	gcc -shared -fPIC -O2 -Wall -o $@ $<
+
+build: $(NATIVE)
+	dotnet build DrasaRiaPOS.slnx -nologo -v q
+
+test: build
+	cd tests/bin && MONO_IOMAP=all xvfb-run -a mono xunit.console.exe PosTests.dll -noshadow -appdomains denied
+
+clean:
+	rm -rf $(BIN) tests/bin */obj stubs/*/obj examples/*/obj
