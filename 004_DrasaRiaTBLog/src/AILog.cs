@@ -7,6 +7,7 @@ using System.Data.SQLite;
 
 using DrasaRia.TData;
 using DrasaRia.Common;
+using DrasaRia.ResultModel;
 
 namespace DrasaRia.TBLog
 {

@@ -1,0 +1,2 @@
+-- 第二日志库 (HLogHelper)
+CREATE TABLE POS_Log (LogDate TEXT NOT NULL PRIMARY KEY);
