@@ -4,7 +4,7 @@
  *   GetPrivateProfileString  读取 [section] key 的值; 节与键不区分大小写; 找不到时返回默认值;
  *                            结果截断为 size-1 个字符, 返回复制的字符数。
  *   WritePrivateProfileString 写入 key=value: 文件、节或键不存在时创建, 已存在时替换值。
- * 路径中的反斜杠按 '/' 处理。
+ * 路径中的反斜杠按 '/' 处理; 文件开头的 UTF-8 BOM 忽略。
  */
 #include <stdio.h>
 #include <stdlib.h>
@@ -44,7 +44,9 @@ static int read_lines(const char *path, char **lines)
         return -1;
     while (n < MAX_LINES && fgets(buf, sizeof buf, f)) {
         buf[strcspn(buf, "\r\n")] = '\0';
-        lines[n++] = strdup(buf);
+        /* 跳过文件开头的 UTF-8 BOM (Mono 的 Encoding.Default 创建空文件时写入) */
+        lines[n] = strdup(n == 0 && strncmp(buf, "\xEF\xBB\xBF", 3) == 0 ? buf + 3 : buf);
+        n++;
     }
     fclose(f);
     return n;
