@@ -1,6 +1,6 @@
 # 构建: C 替身(gcc) 与 .NET 解决方案, 全部输出到 bin\; make test 再运行 xunit 测试
 BIN := bin
-NATIVE := $(BIN)/libkernel32.so
+NATIVE := $(BIN)/libkernel32.so $(BIN)/DhScalePluNet.dll $(BIN)/AclasSDK.dll
 
 .PHONY: all build test clean
 all: build
@@ -8,6 +8,15 @@ all: build
 $(BIN)/libkernel32.so: stubs/kernel32/kernel32.c
 	mkdir -p $(BIN)
 	gcc -shared -fPIC -O2 -Wall -o $@ $<
+
+# Mono 按 DllImport 的名字在 bin\ 中找到这两个 ELF 共享库
+$(BIN)/DhScalePluNet.dll: stubs/DhScalePluNet/DhScalePluNet.c
+	mkdir -p $(BIN)
+	gcc -shared -fPIC -O2 -Wall -o $@ $< -ldl
+
+$(BIN)/AclasSDK.dll: stubs/AclasSDK/AclasSDK.c
+	mkdir -p $(BIN)
+	gcc -shared -fPIC -O2 -Wall -o $@ $< -lpthread
 
 build: $(NATIVE)
 	dotnet build DrasaRiaPOS.slnx -nologo -v q

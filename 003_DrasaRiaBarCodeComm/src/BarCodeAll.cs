@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using DrasaRia.TLog;
 using DrasaRia.ItemManage.Entity;
 using DrasaRia.Common;
+using AiManager.CommonFile;
 
 namespace DrasaRia.BarCodeComm
 {
@@ -42,7 +43,7 @@ namespace DrasaRia.BarCodeComm
         {
             // The stored value looks like "number：name" and is split on the full-width colon "：",
             // not ":".
-            string strType = INIFile.GetInstance().IniReadValue("POS", INIType.标签秤型号.ToString());
+            string strType = AiPosINI.GetIniValue("POS", INIType.标签秤型号.ToString());
             // An empty or missing setting falls back to type 0.
             strType = string.IsNullOrEmpty(strType) ? "0：大华条码秤" : strType;
             string[] strs = strType.Split('：');
@@ -388,7 +389,7 @@ namespace DrasaRia.BarCodeComm
         {
             // The setting must be empty or an integer. Any other text makes int.Parse throw, and
             // DJWriteFile then returns false.
-            string strCutWeight = DrasaRia.Common.INIFile.GetInstance().IniReadValue("POS", DrasaRia.Common.INIType.标签条码切重位数.ToString());
+            string strCutWeight = AiPosINI.GetIniValue("POS", DrasaRia.Common.INIType.标签条码切重位数.ToString());
             int CutWeight = string.IsNullOrEmpty(strCutWeight) ? 0 : int.Parse(strCutWeight);
             StringBuilder sb = new StringBuilder();
             // The header line comes first. Every row must list its values in the same column order
@@ -588,17 +589,17 @@ namespace DrasaRia.BarCodeComm
 
             //从文本中读取电子秤
             #region 读取大华电子秤
-            string strPath = strDicBarCode + "\\DH_IPelecPLUType.ini";
-            // Unlike LoadIpElecPLUType, the file names here are fixed prefixes, not enum member
-            // names.
+            // The same file names as LoadIpElecPLUType writes and reads: the enum member name
+            // plus "_IPelecPLUType.ini".
+            string strPath = strDicBarCode + "\\" + BarCodesCaleType.大华条码秤 + "_IPelecPLUType.ini";
             GetScale(lstScale, strPath);
             #endregion
             #region 读取DJ电子秤
-            strPath = strDicBarCode + "\\DJ_IPelecPLUType.ini";
+            strPath = strDicBarCode + "\\" + BarCodesCaleType.正泰条码秤 + "_IPelecPLUType.ini";
             GetScale(lstScale, strPath);
             #endregion
             #region 读取TLD电子秤
-            strPath = strDicBarCode + "\\TLD_IPelecPLUType.ini";
+            strPath = strDicBarCode + "\\" + BarCodesCaleType.TLV2 + "_IPelecPLUType.ini";
             GetScale(lstScale, strPath);
             #endregion
             #endregion

@@ -1,3 +1,4 @@
+using AiManager.CommonFile;
 using DrasaRia.Common;
 using DrasaRia.TLog;
 using System;
@@ -289,7 +290,7 @@ namespace DrasaRia.BarCodeComm
                 // throws FormatException instead of returning 0.
                 if (Convert.ToUInt32(Host[i]) < 0 || Convert.ToUInt32(Host[i]) > 255)
                 {
-                    return dwHost;
+                    return 0;
                 }
                 dwHost += Convert.ToUInt32(Convert.ToUInt32(Host[i]) << (3 - i) * 8);
             }
@@ -329,7 +330,7 @@ namespace DrasaRia.BarCodeComm
                 var caller = del.EndInvoke(ar);
                 // Works on a deep copy only to read its IP; state is then written to the matching
                 // entry in Lstbar, not to the copy.
-                BarList com = DrasaRia.Common.CommonClone.ObjClone<BarList>.DeepClone(caller);
+                BarList com = AiUtils.ObjClone<BarList>.DeepClone(caller);
                 if (com != null)
                 {
                     // Matches by IP, so two entries with the same IP would both resolve to the
