@@ -22,7 +22,7 @@ build: $(NATIVE)
 	dotnet build DrasaRiaPOS.slnx -nologo -v q
 
 test: build
-	cd tests/bin && MONO_IOMAP=all xvfb-run -a mono xunit.console.exe PosTests.dll -noshadow -appdomains denied
+	cd tests/bin && MONO_IOMAP=all xvfb-run -a -e /dev/stderr -s "-ac -screen 0 1280x1024x24" mono xunit.console.exe PosTests.dll -noshadow -appdomains denied
 
 clean:
 	rm -rf $(BIN) tests/bin */obj stubs/*/obj examples/*/obj
