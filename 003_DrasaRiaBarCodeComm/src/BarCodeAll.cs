@@ -582,8 +582,8 @@ namespace DrasaRia.BarCodeComm
         /// <returns></returns>
         public List<BarCodeSetData> LoadScales()
         {
-            // Reads the DH, DJ and TLD files in that order, so the merged list keeps that vendor
-            // order. Missing files are skipped.
+            // Reads the DH, DJ and TLD files (the three BarCodesCaleType members) in that order, so
+            // the merged list keeps that vendor order. Missing files are skipped.
             List<BarCodeSetData> lstScale = new List<BarCodeSetData>();
             #region 读取文本中的IP电子秤信息到LIST(uiGridViewScale)
 
