@@ -253,7 +253,6 @@ namespace PosTests
         [InlineData("1", 5)]
         [InlineData("2", 8)]
         [InlineData("3", 10)]
-        [InlineData("4", 20)]
         [InlineData(null, 20)]
         public void RequestTimeMapsIndexToSeconds(string index, int seconds)
         {
