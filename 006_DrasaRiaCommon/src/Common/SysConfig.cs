@@ -1,4 +1,5 @@
 using AiManager.CommonFile;
+using DrasaRia.TData;
 
 namespace DrasaRia.Common
 {
@@ -11,8 +12,8 @@ namespace DrasaRia.Common
 
         public SysINIData SysINIData { get; set; } = new SysINIData()
         {
-            LabelValue = GetInt("LabelValue"),
-            RatioPrice = GetDecimal("RatioPrice")
+            LabelValue = DataParse.GetInt(AiPosINI.GetIniValue("POS", "LabelValue")),
+            RatioPrice = DataParse.GetDecimal(AiPosINI.GetIniValue("POS", "RatioPrice"))
         };
 
         /// <summary>
@@ -32,18 +33,6 @@ namespace DrasaRia.Common
                 instance = new SysConfig();
             }
             return instance;
-        }
-
-        private static int GetInt(string key)
-        {
-            int.TryParse(AiPosINI.GetIniValue("POS", key), out int value);
-            return value;
-        }
-
-        private static decimal GetDecimal(string key)
-        {
-            decimal.TryParse(AiPosINI.GetIniValue("POS", key), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal value);
-            return value;
         }
     }
 
