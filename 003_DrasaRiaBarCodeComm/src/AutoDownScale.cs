@@ -41,6 +41,10 @@ namespace DrasaRia.BarCodeComm
         /// 是否正在下传
         /// </summary>
         private static bool DownBarProcess { get; set; } = false;
+        /// <summary>
+        /// 下传标志的检查与置位锁
+        /// </summary>
+        private static readonly object DownBarLock = new object();
         #endregion
         /// <summary>
         /// 获取实例
@@ -91,9 +95,8 @@ namespace DrasaRia.BarCodeComm
                        || SysConfig.GetInstance().TradeType == TradeTypeEnum.Fruit 
                        || SysConfig.GetInstance().TradeType == TradeTypeEnum.FreshSea;
 
-            // DownBarProcess is checked here and again inside DownLoadScale because the flag is
-            // only set later, after the export files are written, so two threads started close
-            // together can both pass this check.
+            // DownBarProcess is checked here and again inside DownLoadScale, where it is checked
+            // and set under one lock, so of two threads started close together only one pushes.
             if (SysConfig.GetInstance().SysINIData.IsAutoDownScale
                 && !DownBarProcess && bIsRun)
             {
@@ -109,10 +112,16 @@ namespace DrasaRia.BarCodeComm
         /// </summary>
         private void DownLoadScale()
         {
-            try
+            // Checked and set together before the try: a call that finds a push running returns
+            // without reaching the finally block, so it never clears the running push's flag.
+            lock (DownBarLock)
             {
                 if (DownBarProcess)
                     return;
+                DownBarProcess = true;
+            }
+            try
+            {
                 // Loads at most 10000 items in one page; items beyond that are not sent. An empty
                 // result ends the run before any scale is touched.
                 var model = ItemBLL.getInstance().GetBarCodeMoudle(string.Empty, string.Empty, 10000, 1, false, string.Empty);
@@ -178,9 +187,6 @@ namespace DrasaRia.BarCodeComm
                     }
                 }
 
-                // Set here, after the exports, and always cleared in the finally block so a
-                // failure or exception never leaves the flag stuck.
-                DownBarProcess = true;
                 var lstBars = BarCodeAll.GetInstance().GetBarCodeSetDataToList(lstBarScale).FindAll(p => p.Brand.Equals("0") || p.Brand.Equals("1"));
                 if (lstBars != null && lstBars.Count > 0)
                 {
@@ -262,6 +268,7 @@ namespace DrasaRia.BarCodeComm
             }
             finally
             {
+                // Always cleared so a failure or exception never leaves the flag stuck.
                 DownBarProcess = false;
             }
         }
