@@ -229,6 +229,20 @@ namespace PosTests
         }
 
         [Fact]
+        public void AclasDownloadErrorClearsBusyFlagAndIsLogged()
+        {
+            string elecLog = Path.Combine(BaseDir, "Log", DateTime.Now.ToString("yyyy-MM-dd") + "_Elec.txt");
+            File.Delete(elecLog);
+            DJComm dj = DJComm.GetInstance();
+            dj.LoadAclasSDK();
+            dj.isDownIng = true;
+            dj.FrmProgressDownShown(Scale("127.0.0.1"), true, Path.Combine(BarCodeDir, "NoSuch.txt"));
+            for (int i = 0; i < 100 && dj.isDownIng; i++) Thread.Sleep(100);
+            Assert.False(dj.isDownIng);
+            Assert.Contains("下发失败！错误代码:257", File.ReadAllText(elecLog));
+        }
+
+        [Fact]
         public void HostAddressConvertsBothWaysAndRejectsBadAddress()
         {
             DJComm dj = DJComm.GetInstance();

@@ -387,8 +387,8 @@ namespace DrasaRia.BarCodeComm
             uint ihost = (uint)gchHandle.Target;
             switch (nErrorCode)
             {
-                // Only a success code clears the busy flag here; progress (1) is ignored and every
-                // other code leaves isDownIng unchanged.
+                // Success and every error code (terminate, protocol errors ...) end the transfer
+                // and clear the busy flag; progress (1) is ignored.
                 case 0:
                     // Static callback reaches the instance through Comm, which is set only by
                     // LoadAclasSDK, so that must run before any transfer.
@@ -396,6 +396,10 @@ namespace DrasaRia.BarCodeComm
                     Log.SaveLogByElec("下发成功！");
                     break;
                 case 1:
+                    break;
+                default:
+                    Comm.isDowningFalse();
+                    Log.SaveLogByElec("下发失败！错误代码:" + nErrorCode + ",IP:" + MakeDWordToHost(ihost));
                     break;
             }
         }
