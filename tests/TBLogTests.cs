@@ -153,6 +153,9 @@ namespace PosTests
             Assert.Equal("P01-", row["operateBy"]);
             Assert.Equal(200, row["optContent"].ToString().Length);
             Assert.Equal(210, row["Define8"].ToString().Length);
+
+            BLog.GetInstance().LogOperate("P01", "1002", "撤销代金券", null, 1, "S001", "H1", "店长");
+            Assert.Equal(2L, LogHelper.GetInstance().GetSQLHelper().ExecuteScalar("select count(*) from pos_biz_operate_log" + Month));
         }
 
         [Fact]

@@ -427,7 +427,7 @@ VALUES(@id,@storeId,@posId,@docType,@docId,@docNo,@ycContent,@ycStatus,@remark,@
             parameters[5].Value = storeId;
             // Only the first 200 characters go into optContent. Define8 below receives the full
             // text, so the complete content is kept alongside the trimmed copy.
-            parameters[6].Value = optContent.Length > 200 ? optContent.Substring(0, 200) : optContent;
+            parameters[6].Value = !string.IsNullOrEmpty(optContent) && optContent.Length > 200 ? optContent.Substring(0, 200) : optContent;
             parameters[7].Value = handoverId;
             parameters[8].Value = authorizer;
             parameters[9].Value = optContent;
