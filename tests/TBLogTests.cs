@@ -85,11 +85,11 @@ namespace PosTests
         }
 
         [Fact]
-        public void BatchInsertRollsBackAllRowsAndCountsTheFailedOne()
+        public void BatchInsertRollsBackAllRowsAndReturnsZero()
         {
             AILog ai = AILog.GetInstance();
             int num = ai.AiInsertBySqlite(new List<FeatureMaster>() { Feature("A_1"), Feature("B_1"), Feature("A_1"), Feature("C_1") });
-            Assert.Equal(3, num);
+            Assert.Equal(0, num);
             Assert.Equal(0, ai.GetAi_feature_list_Count());
         }
 

@@ -207,10 +207,8 @@ namespace DrasaRia.TBLog
                     for (int i = 0; i < lstFeature.Count; i++)
                     {
                         FeatureMaster element = lstFeature[i];
-                        // num is raised before the insert runs, so after a failure it counts the
-                        // row that failed as well. Because the whole batch is then rolled back,
-                        // the caller gets a nonzero count even though nothing was stored; a count
-                        // equal to lstFeature.Count does not by itself prove a commit.
+                        // num is raised before the insert runs; it is returned only after the
+                        // commit, and a failure rolls the whole batch back and returns 0.
                         num++;
                         cmd.Parameters.Clear();
                         cmd.Parameters.Add(new SQLiteParameter("@id", DbType.String, 50));
@@ -235,7 +233,7 @@ namespace DrasaRia.TBLog
                 catch (Exception)
                 {
                     sqLiteTransaction.Rollback();
-                    return num;
+                    return 0;
                 }
             }
         }
