@@ -319,7 +319,14 @@ namespace DrasaRia.BarCodeComm
             {
                 var goodItem = new GoodItem();
                 //电子条码
-                goodItem.PLU = string.IsNullOrEmpty(p.ElecPLU) ? int.Parse(p.ItemCode) : int.Parse(p.ElecPLU);
+                // An item whose PLU is not a 32-bit number is logged and left out, so the other
+                // items are still sent.
+                if (!int.TryParse(string.IsNullOrEmpty(p.ElecPLU) ? p.ItemCode : p.ElecPLU, out int iPLU))
+                {
+                    Log.SaveLogByError($"托利多条码秤下发跳过商品{p.ItemCode}:PLU不是有效数字");
+                    return;
+                }
+                goodItem.PLU = iPLU;
                 //处理单号条码
                 var forCWNO = INIFile.GetInstance().IniReadValue("POS", INIType.SingleCWNO.ToString());
                 // When SingleCWNO in the POS section is "1", the department is the electronic
