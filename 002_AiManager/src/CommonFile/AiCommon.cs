@@ -57,7 +57,8 @@ namespace AiManager.CommonFile
             {
                 if (_httpClient == null)
                 {
-                    _httpClient = new HttpClient();
+                    // The client asks for gzip/deflate below, so it must also decompress what comes back.
+                    _httpClient = new HttpClient(new HttpClientHandler() { AutomaticDecompression = System.Net.DecompressionMethods.GZip | System.Net.DecompressionMethods.Deflate });
                     _httpClient.DefaultRequestHeaders.Connection.Add("keep-alive");
                     _httpClient.DefaultRequestHeaders.Add("Accept-Encoding", "gzip,deflate");
                     _httpClient.DefaultRequestHeaders.Add("User-Agent", "python - requests / 2.18.4");
