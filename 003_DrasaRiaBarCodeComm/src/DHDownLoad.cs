@@ -55,8 +55,12 @@ namespace DrasaRia.BarCodeComm
             string appDir = Application.StartupPath;
 
             strMsg = "";
-            // The file is deleted before writing. If barCodeItem is null, an incomplete file with
-            // only the help lines is left behind.
+            // With no scale given the existing file is kept; otherwise it is deleted before writing.
+            if (barCodeItem == null)
+            {
+                strMsg = "请选择要下载的条码秤";
+                return false;
+            }
             string strAppFile = appDir + @"\dhip.ini";
             if (File.Exists(strAppFile))
                 File.Delete(strAppFile);
@@ -81,14 +85,8 @@ namespace DrasaRia.BarCodeComm
                     BarList barCode = barCodeItem;
                     // Only the one selected scale is written, so every run replaces the whole
                     // scale list in dhip.ini.
-                    if (barCode != null)
-                        strList.Add(barCode.IP + "\t"
-                            + barCode.Type);
-                    else
-                    {
-                        strMsg = "请选择要下载的条码秤";
-                        return false;
-                    }
+                    strList.Add(barCode.IP + "\t"
+                        + barCode.Type);
                     foreach (string str in strList)
                     {
                         writer.WriteLine(str);
