@@ -74,8 +74,8 @@ namespace AiManager.CommonFile
                         if (!string.IsNullOrEmpty(GetInstance().NewLoadUrl))
                         {
                             // Keeps the first 23 characters of the configured URL and appends
-                            // "load"; a URL shorter than 23 characters throws here, and the empty
-                            // catch below swallows it.
+                            // "load"; a URL shorter than 23 characters throws here, and the catch
+                            // below shows the error.
                             string url = GetInstance().NewLoadUrl.Substring(0, 23) + "load";
                             AiCommon.GetInstance().AiLoad(url);
                         }
@@ -127,8 +127,9 @@ namespace AiManager.CommonFile
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                DrasaRiaMessageBox.ShowMsg("AI服务启动失败:" + ex.Message);
             }
         }
 
