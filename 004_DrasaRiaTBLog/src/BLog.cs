@@ -443,10 +443,11 @@ VALUES(@id,@storeId,@posId,@docType,@docId,@docNo,@ycContent,@ycStatus,@remark,@
 
         public DataSet GetLogCoup(string selectDate)
         {
-            // Builds the same two-digit month as LogOperate, for example "07" for July. Reads
-            // therefore go to the current month's table only, even when selectDate falls in
-            // another month.
-            string month = DateTime.Now.Month <= 9 ? "0" + DateTime.Now.Month : DateTime.Now.Month.ToString();
+            // Builds the same two-digit month as LogOperate, for example "07" for July, from
+            // selectDate, so the read goes to the table that month was written to; a date that
+            // does not parse reads the current month's table.
+            DateTime dtMonth = DateTime.TryParse(selectDate, out DateTime dtSelect) ? dtSelect : DateTime.Now;
+            string month = dtMonth.Month <= 9 ? "0" + dtMonth.Month : dtMonth.Month.ToString();
             string tableName = string.Format("pos_biz_operate_log{0}", month);
             // Date(operateTime) strips the time from the stored "yyyy-MM-dd HH:mm:ss" text, so
             // selectDate must use the "yyyy-MM-dd" form to match.
