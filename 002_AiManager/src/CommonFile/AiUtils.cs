@@ -90,7 +90,7 @@ namespace AiManager.CommonFile
                     bool consoleStatus = File.Exists(Path.GetFullPath(str));
                     if (consoleStatus)
                     {
-                        Process process = new Process
+                        using (Process process = new Process
                         {
                             StartInfo =
                         {
@@ -101,12 +101,15 @@ namespace AiManager.CommonFile
                             RedirectStandardError = true,
                             CreateNoWindow = true
                         }
-                        };
-                        process.Start();
-                        // Starts the Apache service through a hidden cmd shell; "exit" closes the
-                        // shell, and nothing waits for it or reads its output.
-                        process.StandardInput.WriteLine("sc start Apache2.4");
-                        process.StandardInput.WriteLine("exit");
+                        })
+                        {
+                            process.Start();
+                            // Starts the Apache service through a hidden cmd shell; "exit" closes the
+                            // shell, and nothing waits for it or reads its output; the handles and
+                            // pipes are released when the block ends.
+                            process.StandardInput.WriteLine("sc start Apache2.4");
+                            process.StandardInput.WriteLine("exit");
+                        }
                         if (GetInstance().IsNewRegzUrl)
                         {
                             if (!string.IsNullOrEmpty(GetInstance().NewLoadUrl))
