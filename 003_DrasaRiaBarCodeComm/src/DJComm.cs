@@ -382,9 +382,11 @@ namespace DrasaRia.BarCodeComm
         public static void OnProgressEvent(uint nErrorCode, uint Index, uint Total, IntPtr lpUserData)
         {
             // Recovers the boxed host address passed as user data when the transfer started; the
-            // handle is only read here, never freed.
+            // transfer's last callback (success or error, not progress) frees the handle.
             var gchHandle = GCHandle.FromIntPtr(lpUserData);
             uint ihost = (uint)gchHandle.Target;
+            if (nErrorCode != 1)
+                gchHandle.Free();
             switch (nErrorCode)
             {
                 // Success and every error code (terminate, protocol errors ...) end the transfer
