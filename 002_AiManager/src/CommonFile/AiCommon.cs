@@ -115,6 +115,9 @@ namespace AiManager.CommonFile
             try
             {
                 byte[] fileBytes = ImageToBytes(aiBitmap);
+                // ImageToBytes has shown why the image could not be read; the service is not at fault.
+                if (fileBytes == null)
+                    return;
                 multipartFormData.Add(new ByteArrayContent(fileBytes), "file", aiFileName);
                 using (var rep = await httpClient.PostAsync(regzUrl, multipartFormData))
                 {
@@ -349,6 +352,8 @@ namespace AiManager.CommonFile
             try
             {
                 byte[] fileBytes = ImageToBytes(aiBitmap);
+                if (fileBytes == null)
+                    return;
                 multipartFormData.Add(new ByteArrayContent(fileBytes), "file", fileName);
                 // recognizeStr must be updated before AiAdd or AiConfirm runs, because both read
                 // the feature from it.
@@ -677,8 +682,8 @@ namespace AiManager.CommonFile
         }
 
         /// <summary>
-        /// Always encodes as JPEG, whatever the source format. It returns null if saving fails, and
-        /// null must not be handed to ByteArrayContent.
+        /// Always encodes as JPEG, whatever the source format. If saving fails it shows the error
+        /// and returns null, and null must not be handed to ByteArrayContent.
         /// </summary>
         public static byte[] ImageToBytes(System.Drawing.Image image)
         {
@@ -694,7 +699,10 @@ namespace AiManager.CommonFile
                     return byteImage;
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                DrasaRiaMessageBox.ShowMsg("图片转换失败:" + ex.Message);
+            }
             return null;
         }
 
