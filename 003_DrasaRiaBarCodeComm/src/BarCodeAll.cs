@@ -440,7 +440,7 @@ namespace DrasaRia.BarCodeComm
                 sb.Append('\t');
                 sb.Append(CutWeight);
                 sb.Append('\t');
-                sb.Append(item.ValidityDays.ToString("N0"));
+                sb.Append(item.ValidityDays.ToString());
                 sb.Append('\t');
                 // Fixed values written under the Flag1 and Flag2 columns.
                 sb.Append(60);
@@ -532,7 +532,7 @@ namespace DrasaRia.BarCodeComm
                 sb.Append(',');
                 sb.Append('0');
                 sb.Append(',');
-                sb.Append(item.ValidityDays.ToString("N0"));
+                sb.Append(item.ValidityDays.ToString());
                 sb.Append(',');
                 sb.Append('0');
                 sb.Append(',');
