@@ -267,6 +267,12 @@ namespace DrasaRia.BarCodeComm
 
                         Log.SaveLogByElec("条码秤" + bar.IP + "已传称！");
                     }
+                    else
+                    {
+                        bar.Completion = $"初始化设备{bar.IP}失败";
+                        Log.SaveLogByElec("初始化设备失败:" + bar.IP);
+                        this.isDowningFalse();
+                    }
                 }
             }
             catch
