@@ -147,9 +147,11 @@ namespace AiManager.CommonFile
             PointF[] pfs = { new PointF(oneX, oneY), new PointF(twoX, twoY), new PointF(threeX, threeY), new PointF(fourX, fourY) };
             path.AddPolygon(pfs);
             Bitmap image = tmpMap;
+            using (path)
             using (Graphics graph = Graphics.FromImage(map))
+            using (Region region = new Region(path))
             {
-                graph.Clip = new Region(path);
+                graph.Clip = region;
                 graph.DrawImage(image, 0, 0);
             }
             return map;
