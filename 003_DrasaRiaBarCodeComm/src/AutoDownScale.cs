@@ -245,8 +245,9 @@ namespace DrasaRia.BarCodeComm
                                         }
                                     }
                                 }
-                                catch
+                                catch (Exception ex)
                                 {
+                                    Log.SaveLogByError($"顶尖条码秤自动下发失败{ex}");
                                 }
                                 break;
                         }
