@@ -217,7 +217,7 @@ namespace DrasaRia.BarCodeComm
             {
                 try
                 {
-                    using (System.IO.FileStream aFileStream = new System.IO.FileStream(strAppFile, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+                    using (System.IO.FileStream aFileStream = new System.IO.FileStream(strAppFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         //定义一个StreamReder对象
                         StreamReader reader = new StreamReader(aFileStream, Encoding.Default);
@@ -248,8 +248,9 @@ namespace DrasaRia.BarCodeComm
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    DrasaRia.TLog.Log.SaveLogByElec("读取dhip.ini失败：" + ex.Message);
                 }
             }
             return barCodeSetDataList;
