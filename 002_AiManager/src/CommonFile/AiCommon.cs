@@ -377,9 +377,9 @@ namespace AiManager.CommonFile
                     filePath = string.Empty;
                     if (list != null && list.Count > 0)
                     {
-                        // The match is by suffix. For example, with itemCode "123" a candidate
-                        // "A123" also counts as a match.
-                        if (list.Any(p => p.EndsWith(itemCode)))
+                        // Only a candidate that is itemCode itself counts as a match; "A123" is
+                        // not item "123".
+                        if (list.Any(p => p == itemCode))
                         {
                             // AiConfirm and AiAdd are async void, so they are started and not
                             // awaited. Their outcome arrives through their own events, not through
