@@ -252,10 +252,10 @@ namespace DrasaRia.BarCodeComm
                                 //-----------------------------------------------------------------
                                 strTMAPlu.Append(itemMaster.MeasureFlag.Equals("Z") ? '0' : '1');
                                 strTMAPlu.Append("000000");
-                                // "N0" uses the culture's group separator, so 1000 or more days
-                                // gives "1,000". That breaks the fixed width; values from 0 to 999
-                                // pad to 3, e.g. 7 becomes "007".
-                                string strValidDate = itemMaster.ValidityDays.ToString("N0").PadLeft(3,'0');
+                                // Fitted to 3 digits with the same cut or padding rule as the other
+                                // fixed-width fields, e.g. 7 becomes "007"; 1000 or more days lose
+                                // their leading digits.
+                                string strValidDate = GetLengthString(itemMaster.ValidityDays.ToString(), 3);
                                 strTMAPlu.Append(strValidDate);
                                 //-----------------------------------------------------------------
                                 strTMAPlu.Append(txtElecPrefixItem);
