@@ -524,9 +524,11 @@ VALUES(@id,@storeId,@posId,@docType,@docId,@docNo,@ycContent,@ycStatus,@remark,@
             {
                 LogHelper.GetInstance().GetSQLHelper().ExecuteNonQuery(strSql.ToString(), parameters);
             }
-            catch
+            catch (Exception ex)
             {
-
+                // The payment record is not stored: logged, and the caller is told.
+                DrasaRia.TLog.Log.SaveLogByError("保存业务订单出错:" + ex.Message);
+                throw;
             }
         }
 
