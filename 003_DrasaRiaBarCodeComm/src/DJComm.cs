@@ -292,13 +292,12 @@ namespace DrasaRia.BarCodeComm
 
             for (int i = 0; i < Host.Length; i++)
             {
-                // A uint is never below 0, so only the upper bound matters; a non-numeric part
-                // throws FormatException instead of returning 0.
-                if (Convert.ToUInt32(Host[i]) < 0 || Convert.ToUInt32(Host[i]) > 255)
+                // A non-numeric or negative part, or one above 255, is no address and returns 0.
+                if (!uint.TryParse(Host[i], out uint part) || part > 255)
                 {
                     return 0;
                 }
-                dwHost += Convert.ToUInt32(Convert.ToUInt32(Host[i]) << (3 - i) * 8);
+                dwHost += Convert.ToUInt32(part << (3 - i) * 8);
             }
             return dwHost;
         }
