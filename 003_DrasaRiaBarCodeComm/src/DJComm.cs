@@ -211,8 +211,7 @@ namespace DrasaRia.BarCodeComm
                 Lstbar.ForEach(delegate (BarList bar)
                 {
                     uint host = MakeHostToDWord(bar);
-                    // An address that fails to parse is skipped silently and nothing clears
-                    // isDownIng for it.
+                    // An address that fails to parse is reported and clears isDownIng.
                     if (host != 0)
                     {
                         bar.IAddr = host;
@@ -222,6 +221,12 @@ namespace DrasaRia.BarCodeComm
                         // Runs the ping on a thread-pool thread and passes the delegate itself as
                         // state so DeviceCallBack can call EndInvoke on it.
                         CheckHost.BeginInvoke(bar, new AsyncCallback(this.DeviceCallBack), CheckHost);
+                    }
+                    else
+                    {
+                        bar.Completion = $"设备{bar.Name}的IP地址{bar.IP}不正确";
+                        Log.SaveLogByElec("设备IP地址不正确！下发失败:" + bar.IP);
+                        this.isDowningFalse();
                     }
                 });
             }
