@@ -433,13 +433,15 @@ namespace DrasaRia.BarCodeComm
                 bar.Completion = $"检测设备网络状态{bar.IP}";
                 try
                 {
-                    Ping myPing = new Ping();
-                    // Waits at most 3000 ms; a timeout gives a non-success status and NetState
-                    // false.
-                    var reply = myPing.Send(bar.IP, 3000);
-                    // IPStatus.Success is 0, so NetState is true only on a successful reply.
-                    bar.NetState = ((int)reply.Status==0?1:0) == 1;
-                    bar.Completion += (int)reply.Status == 0 ? "成功" : "失败";
+                    using (Ping myPing = new Ping())
+                    {
+                        // Waits at most 3000 ms; a timeout gives a non-success status and NetState
+                        // false.
+                        var reply = myPing.Send(bar.IP, 3000);
+                        // IPStatus.Success is 0, so NetState is true only on a successful reply.
+                        bar.NetState = ((int)reply.Status==0?1:0) == 1;
+                        bar.Completion += (int)reply.Status == 0 ? "成功" : "失败";
+                    }
                 }
                 catch {
                     // NetState keeps its previous value when Send throws.
