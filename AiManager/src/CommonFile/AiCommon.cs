@@ -127,12 +127,12 @@ namespace AiManager.CommonFile
                     string ret = await rep.Content.ReadAsStringAsync();
                     JObject intelReturnStr = JsonConvert.DeserializeObject<JObject>(ret);
                     string ctgStr = intelReturnStr.GetValue("ctg").ToString();
-                    string topStr = intelReturnStr.GetValue("top5").ToString();
+                    string top5Str = intelReturnStr.GetValue("top5").ToString();
                     JavaScriptSerializer js = new JavaScriptSerializer();
                     // "ctg" is a list of item names. "top5" is a list of [similarity,
                     // "name_suffix"] pairs, used by GetItemList and GetTopStr.
                     List<string> list = js.Deserialize<List<string>>(ctgStr);
-                    List<List<string>> lstTop = js.Deserialize<List<List<string>>>(topStr);
+                    List<List<string>> lstTop = js.Deserialize<List<List<string>>>(top5Str);
                     if (lstTop != null)
                     {
                         lstTopStr = lstTop;
@@ -144,7 +144,7 @@ namespace AiManager.CommonFile
                     fileName =  string.Empty;
                     filePath = string.Empty;
                     // The raw "top5" JSON text is passed along as-is for display.
-                    RefreshAiRecognizeByProm(list,bitmap,aiBitmap,topStr,aiIsManualRegz);
+                    RefreshAiRecognizeByProm(list,bitmap,aiBitmap,top5Str,aiIsManualRegz);
                 }
 
             }
@@ -196,9 +196,8 @@ namespace AiManager.CommonFile
             MultipartFormDataContent multipartFormData = new MultipartFormDataContent();
             try
             {
-                string recognizeOut = recognizeStr;
                 JavaScriptSerializer js = new JavaScriptSerializer();
-                AIAddProductSKU addSKu = js.Deserialize<AIAddProductSKU>(recognizeOut);
+                AIAddProductSKU addSKu = js.Deserialize<AIAddProductSKU>(recognizeStr);
                 // Only the feature is taken from the recognition response. The category and
                 // similarity are replaced with the one item being taught.
                 addSKu.cat = new List<string>();
@@ -278,9 +277,8 @@ namespace AiManager.CommonFile
                 // This is an empty string when itemCode is not among the last top5 pairs, and the
                 // empty value is sent as the similarity.
                 topStr = GetTopStr(itemCode);
-                string addOut = recognizeStr;
                 JavaScriptSerializer js = new JavaScriptSerializer();
-                AIAddProductSKU addSKu = js.Deserialize<AIAddProductSKU>(addOut);
+                AIAddProductSKU addSKu = js.Deserialize<AIAddProductSKU>(recognizeStr);
                 addSKu.cat = new List<string>();
                 addSKu.cat.Add(itemCode);
                 addSKu.sim = new List<string>();
@@ -363,10 +361,10 @@ namespace AiManager.CommonFile
                     string ret = await rep.Content.ReadAsStringAsync();
                     JObject intelReturnStr = JsonConvert.DeserializeObject<JObject>(ret);
                     string ctgStr = intelReturnStr.GetValue("ctg").ToString();
-                    string topStr = intelReturnStr.GetValue("top5").ToString();
+                    string top5Str = intelReturnStr.GetValue("top5").ToString();
                     JavaScriptSerializer js = new JavaScriptSerializer();
                     List<string> list = js.Deserialize<List<string>>(ctgStr);
-                    List<List<string>> lstTop = js.Deserialize<List<List<string>>>(topStr);
+                    List<List<string>> lstTop = js.Deserialize<List<List<string>>>(top5Str);
                     if (lstTop != null)
                     {
                         lstTopStr = lstTop;
@@ -543,11 +541,9 @@ namespace AiManager.CommonFile
         /// </summary>
         public async void AiLoad(string loadUrl)
         {
-            string msg = string.Empty;
             if (string.IsNullOrEmpty(loadUrl))
                 return;
             var httpClient = G_HttpClient;
-            MultipartFormDataContent multipartFormData = new MultipartFormDataContent();
             try
             {
                 using (var rep = await httpClient.GetAsync(loadUrl))
@@ -562,8 +558,6 @@ namespace AiManager.CommonFile
             }
             finally
             {
-                if (multipartFormData != null)
-                    multipartFormData.Dispose();
             }
         }
         /// <summary>
@@ -634,13 +628,13 @@ namespace AiManager.CommonFile
                     {
                         if (lstTopStr[i].Count == 2)
                         {
-                            string aa = lstTopStr[i][1];
-                            if (!string.IsNullOrEmpty(aa) && aa.Contains('_'))
+                            string ctg = lstTopStr[i][1];
+                            if (!string.IsNullOrEmpty(ctg) && ctg.Contains('_'))
                             {
-                                string[] bb = aa.Split('_');
-                                if (bb != null)
+                                string[] ctgParts = ctg.Split('_');
+                                if (ctgParts != null)
                                 {
-                                    if (bb[0] == itemName)
+                                    if (ctgParts[0] == itemName)
                                     {
                                         topStr = lstTopStr[i][0];
                                         return topStr;
@@ -689,7 +683,6 @@ namespace AiManager.CommonFile
         {
             try
             {
-                System.Drawing.Imaging.ImageFormat format = image.RawFormat;
                 using (MemoryStream ms = new MemoryStream())
                 {
                     image.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
@@ -714,14 +707,12 @@ namespace AiManager.CommonFile
         /// </summary>
         public void AiSaveImgOpenCV(Bitmap bitmap, string fileName, int aiOneX, int aiOneY, int aiTwoX, int aiTwoY, int aiThreeX, int aiThreeY, int aiFourX, int aiFourY, string regzUrl, decimal aiSimilarity, int aiRequestTime, string aiCutawayType)
         {
-            CommonRecognize commonRecognize = new CommonRecognize();
             lock (LockTackPicOpenCV)
             {
                 int orgWidth = bitmap.Width;
                 int orgHeight = bitmap.Height;
                 try
                 {
-                    string path = fileName;
                     Bitmap bitmapAi = null;
                     // If every X coordinate is 0 or less, cropping is skipped and the full photo
                     // is sent.
@@ -740,7 +731,7 @@ namespace AiManager.CommonFile
                         bitmapAi = bitmap;
                     }
 
-                    AiRecognize(bitmap,bitmapAi,path, regzUrl, aiSimilarity, aiRequestTime, true);
+                    AiRecognize(bitmap,bitmapAi,fileName, regzUrl, aiSimilarity, aiRequestTime, true);
 
                 }
                 catch (Exception ex)
@@ -843,8 +834,7 @@ namespace AiManager.CommonFile
             try
             {
                 string json = JsonConvert.SerializeObject(t);
-                Object retVal = JsonConvert.DeserializeObject<T>(json);
-                return retVal as T;
+                return JsonConvert.DeserializeObject<T>(json);
             }
             catch(Exception ex)
             {

@@ -50,7 +50,7 @@ namespace AiManager.CommonFile
             {
                 try
                 {
-                    if (processes[i].ProcessName.ToString().Contains(serverName))
+                    if (processes[i].ProcessName.Contains(serverName))
                     {
                         result = true;
                         break;
@@ -86,9 +86,9 @@ namespace AiManager.CommonFile
                 }
                 else
                 {
-                    string str = @"D:\DorteBex\Apache24\bin\httpd.exe";
-                    bool consoleStatus = File.Exists(Path.GetFullPath(str));
-                    if (consoleStatus)
+                    string httpdPath = @"D:\DorteBex\Apache24\bin\httpd.exe";
+                    bool httpdExists = File.Exists(Path.GetFullPath(httpdPath));
+                    if (httpdExists)
                     {
                         using (Process process = new Process
                         {
@@ -146,13 +146,12 @@ namespace AiManager.CommonFile
             GraphicsPath path = new GraphicsPath();
             PointF[] pfs = { new PointF(oneX, oneY), new PointF(twoX, twoY), new PointF(threeX, threeY), new PointF(fourX, fourY) };
             path.AddPolygon(pfs);
-            Bitmap image = tmpMap;
             using (path)
             using (Graphics graph = Graphics.FromImage(map))
             using (Region region = new Region(path))
             {
                 graph.Clip = region;
-                graph.DrawImage(image, 0, 0);
+                graph.DrawImage(tmpMap, 0, 0);
             }
             return map;
         }
@@ -163,12 +162,10 @@ namespace AiManager.CommonFile
         /// </summary>
         public static Bitmap GetOldCoordinateBitmap(Bitmap tmpMap, int oneX, int oneY, int twoX, int twoY, int threeX, int threeY, int fourX, int fourY)
         {
-            Bitmap bitmap = new Bitmap(640, 480);
             int width = twoX - oneX;
             int height = fourY - oneY;
             RectangleF cloneRect = new RectangleF(oneX, oneY, width, height);
-            bitmap = tmpMap.Clone(cloneRect, tmpMap.PixelFormat);
-            return bitmap;
+            return tmpMap.Clone(cloneRect, tmpMap.PixelFormat);
         }
 
         public class ObjClone<T> where T : class
@@ -190,9 +187,9 @@ namespace AiManager.CommonFile
                         return (formatter.Deserialize(new MemoryStream(data)) as T);
                     }
                 }
-                catch (System.Exception exceptionMessage)
+                catch (Exception ex)
                 {
-                    DrasaRiaMessageBox.ShowMsg(exceptionMessage.Message, new int[0]);
+                    DrasaRiaMessageBox.ShowMsg(ex.Message);
                     return default(T);
                 }
             }
