@@ -99,13 +99,13 @@ namespace AiManager.CommonFile
         {
             // The INI always goes in a Config folder under the application directory. The folder
             // is created if it is missing.
-            string DbPath = GetFilePath("Config");
-            if (!Directory.Exists(DbPath))
-                Directory.CreateDirectory(DbPath);
+            string configPath = GetFilePath("Config");
+            if (!Directory.Exists(configPath))
+                Directory.CreateDirectory(configPath);
 
             // If strFileName is already an absolute path, Path.Combine returns it unchanged.
             // GetIniValue and WriteIniValue depend on this by passing full paths.
-            string iniFilePath = Path.Combine(DbPath, strFileName);
+            string iniFilePath = Path.Combine(configPath, strFileName);
 
 
             FileInfo fi = new FileInfo(iniFilePath);
@@ -113,12 +113,12 @@ namespace AiManager.CommonFile
             {
                 // An empty file is created so that the profile API has a target. Encoding.Default
                 // is the system ANSI code page that the ANSI profile calls expect.
-                StreamWriter sr = new StreamWriter(iniFilePath, false, Encoding.Default);
+                StreamWriter sw = new StreamWriter(iniFilePath, false, Encoding.Default);
 
                 try
                 {
-                    sr.Write("");
-                    sr.Close();
+                    sw.Write("");
+                    sw.Close();
                 }
                 catch
                 {
@@ -137,22 +137,22 @@ namespace AiManager.CommonFile
         /// <returns></returns>
         public static string CreateIniFiles(string strFileName)
         {
-            string DbPath = GetFilePaths("Config");
-            if (!Directory.Exists(DbPath))
-                Directory.CreateDirectory(DbPath);
+            string configPath = GetFilePaths("Config");
+            if (!Directory.Exists(configPath))
+                Directory.CreateDirectory(configPath);
 
-            string iniFilePath = Path.Combine(DbPath, strFileName);
+            string iniFilePath = Path.Combine(configPath, strFileName);
 
 
             FileInfo fi = new FileInfo(iniFilePath);
             if (!fi.Exists)
             {
-                StreamWriter sr = new StreamWriter(iniFilePath, false, Encoding.Default);
+                StreamWriter sw = new StreamWriter(iniFilePath, false, Encoding.Default);
 
                 try
                 {
-                    sr.Write("");
-                    sr.Close();
+                    sw.Write("");
+                    sw.Close();
                 }
                 catch
                 {
@@ -214,21 +214,21 @@ namespace AiManager.CommonFile
                 IniFileName = iniFileName;
                 try
                 {
-                    string DbPath = GetFilePath(INiFilePath);
-                    if (!Directory.Exists(DbPath))
-                        Directory.CreateDirectory(DbPath);
+                    string configPath = GetFilePath(INiFilePath);
+                    if (!Directory.Exists(configPath))
+                        Directory.CreateDirectory(configPath);
 
-                    string iniFilePath1 = GetFullPath(INiFilePath, IniFileName);
+                    string iniFileFullPath = GetFullPath(INiFilePath, IniFileName);
 
-                    FileInfo fi = new FileInfo(iniFilePath1);
+                    FileInfo fi = new FileInfo(iniFileFullPath);
                     if (!fi.Exists)
                     {
-                        StreamWriter sr = new StreamWriter(iniFilePath1, false, Encoding.Default);
+                        StreamWriter sw = new StreamWriter(iniFileFullPath, false, Encoding.Default);
 
                         try
                         {
-                            sr.Write("");
-                            sr.Close();
+                            sw.Write("");
+                            sw.Close();
                         }
                         catch
                         {
