@@ -52,8 +52,7 @@ namespace DrasaRia.BarCodeComm
             // default type.
             int.TryParse(strs[0], out iType);
             // The number is cast without checking that it is a defined enum member.
-            DrasaRia.Common.BarCodesCaleType barCodesCaleType = (DrasaRia.Common.BarCodesCaleType)iType;
-            return barCodesCaleType;
+            return (DrasaRia.Common.BarCodesCaleType)iType;
         }
         /// <summary>
         /// TXT格式
@@ -203,14 +202,14 @@ namespace DrasaRia.BarCodeComm
         /// 大华文件格式
         /// </summary>
         /// <param name="lst"></param>
-        /// <param name="sStuName"></param>
-        private bool WriteFile(List<ItemMaster> lst, string sStuName, string brand, string txtElecPrefixItem, int RatioData)
+        /// <param name="strFileName"></param>
+        private bool WriteFile(List<ItemMaster> lst, string strFileName, string brand, string txtElecPrefixItem, int RatioData)
         {
             try
             {
                 // FileMode.Create truncates any existing file, so a failed run can leave a partly
                 // written file. The caller only sees false.
-                using (FileStream fs = new FileStream(sStuName, FileMode.Create, FileAccess.Write))
+                using (FileStream fs = new FileStream(strFileName, FileMode.Create, FileAccess.Write))
                 {
                     using (StreamWriter file = new StreamWriter(fs, Encoding.GetEncoding("GB2312")))
                     {
@@ -242,9 +241,8 @@ namespace DrasaRia.BarCodeComm
                                 // The item code is fixed at 5 characters, with the same cut or
                                 // padding rule as the PLU.
                                 strTMAPlu.Append(GetLengthString(itemMaster.ItemCode, 5));
-                                // new decimal(100, 0, 0, false, 2) is 1.00. Weighed ("Z") items
-                                // use RatioData instead.
-                                decimal dRatio = itemMaster.MeasureFlag.Equals("Z") ? RatioData : new decimal(100, 0, 0, false, 2);
+                                // Weighed ("Z") items use RatioData instead of 1.00.
+                                decimal dRatio = itemMaster.MeasureFlag.Equals("Z") ? RatioData : 1.00m;
                                 // The price is in cents, rounded and fitted to 6 digits. For
                                 // example, 12.34 × 100 × 1.00 = 1234 gives "001234". Prices of
                                 // 10000.00 or more lose their leading digits.
@@ -306,10 +304,7 @@ namespace DrasaRia.BarCodeComm
             }
             else if (src.Length < len)
             {
-                string comp = "";
-                string value = comp.PadLeft(len - src.Length, '0');
-                value = value + src;
-                return value;
+                return src.PadLeft(len, '0');
             }
             else
             {
@@ -322,13 +317,13 @@ namespace DrasaRia.BarCodeComm
         /// Writes the PLU file first, then HotKey.txt. If the first part throws, the hotkey file is
         /// not rewritten and false is returned.
         /// </summary>
-        private bool DJWriteFile(List<ItemMaster> lst, string sStuName, DrasaRia.Common.NewAndOldType newAndOldType, DrasaRia.Common.AclassDataType aclassDataType)
+        private bool DJWriteFile(List<ItemMaster> lst, string strFileName, DrasaRia.Common.NewAndOldType newAndOldType, DrasaRia.Common.AclassDataType aclassDataType)
         {
 
 
             try
             {
-                using (FileStream fs = new FileStream(sStuName, FileMode.Create, FileAccess.Write))
+                using (FileStream fs = new FileStream(strFileName, FileMode.Create, FileAccess.Write))
                 {
                     using (StreamWriter pluStream = new StreamWriter(fs, Encoding.GetEncoding("GB2312")))
                     {
@@ -418,7 +413,7 @@ namespace DrasaRia.BarCodeComm
                 sb.Append('\t');
                 sb.Append(item.ItemName);
                 sb.Append('\t');
-                decimal dRatio = item.MeasureFlag.Equals("Z") ? SysConfig.GetInstance().SysINIData.RatioPrice : new decimal(100, 0, 0, false, 2);
+                decimal dRatio = item.MeasureFlag.Equals("Z") ? SysConfig.GetInstance().SysINIData.RatioPrice : 1.00m;
                 // Unlike the other formats, the price here is not multiplied by 100, e.g. 12.34 ×
                 // 1.00 is written as "12.3400".
                 sb.Append((item.RetailPrice * dRatio).ToString());
@@ -456,7 +451,6 @@ namespace DrasaRia.BarCodeComm
 
         private StringBuilder GetAclasBarCodeHeaderLine(StringBuilder stringBuilder)
         {
-            // A null builder would pass this check and then throw on the next statement.
             if (stringBuilder != null)
             {
                 stringBuilder.Append( "ID");
@@ -484,7 +478,6 @@ namespace DrasaRia.BarCodeComm
 
                 stringBuilder.Append("\r\n");
             }
-            string aa = stringBuilder.ToString();
             return stringBuilder;
         }
         /// <summary>
@@ -517,7 +510,7 @@ namespace DrasaRia.BarCodeComm
                 if (string.Compare(SysConfig.ElecBarRule, "FFWWWWWEEEEENNNNNC", true) == 0) barRule = "94";
                 sb.Append(barRule);
                 sb.Append(',');
-                decimal dRatio = item.MeasureFlag.Equals("Z") ? SysConfig.GetInstance().SysINIData.RatioPrice : new decimal(100, 0, 0, false, 2);
+                decimal dRatio = item.MeasureFlag.Equals("Z") ? SysConfig.GetInstance().SysINIData.RatioPrice : 1.00m;
                 // The price is in cents, rounded, with no fixed width, e.g. 12.34 becomes "1234".
                 sb.Append(decimal.Round(item.RetailPrice * 100 * dRatio).ToString());
                 sb.Append(',');
@@ -570,8 +563,6 @@ namespace DrasaRia.BarCodeComm
                 stringBuilder.Append("ButtonValue");
                 stringBuilder.Append("\r\n");
             }
-            // A null builder throws here.
-            string aa = stringBuilder.ToString();
             return stringBuilder;
         }
         #endregion
@@ -614,7 +605,7 @@ namespace DrasaRia.BarCodeComm
         private void GetScale(List<BarCodeSetData> lstScale, string strPath)
         {
             // There is no catch here: a read or JSON error propagates to LoadScales' caller.
-            List<BarCodeSetData> dateList = null;
+            List<BarCodeSetData> dataList = null;
             if (File.Exists(strPath))
             {
                 using (System.IO.FileStream aFileStream = new System.IO.FileStream(strPath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
@@ -624,10 +615,10 @@ namespace DrasaRia.BarCodeComm
                     //将缓存器中的数据转换为字符串输出
                     string sFileContent = System.Text.Encoding.Default.GetString(aBuffer);
                     JsonFile<List<BarCodeSetData>> jsonFile = new JsonFile<List<BarCodeSetData>>();
-                    dateList = jsonFile.GetInstanceByStr(sFileContent);
+                    dataList = jsonFile.GetInstanceByStr(sFileContent);
                     // A null or empty parse result adds nothing.
-                    if (dateList != null && dateList.Count > 0)
-                        lstScale.AddRange(dateList);
+                    if (dataList != null && dataList.Count > 0)
+                        lstScale.AddRange(dataList);
                 }
             }
         }

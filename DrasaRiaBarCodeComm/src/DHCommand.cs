@@ -35,9 +35,9 @@ namespace DrasaRia.BarCodeComm
         {
             // Location is the assembly file, so Parent gives its folder.
             string path = Assembly.GetExecutingAssembly().Location;
-            DirectoryInfo PDI = new DirectoryInfo(path);
+            DirectoryInfo dllPathInfo = new DirectoryInfo(path);
             
-            return PDI.Parent.FullName;
+            return dllPathInfo.Parent.FullName;
         }
      
     }

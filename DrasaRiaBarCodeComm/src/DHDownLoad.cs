@@ -82,11 +82,10 @@ namespace DrasaRia.BarCodeComm
                     "IP地址\t\t秤型",
                    
                 };
-                    BarList barCode = barCodeItem;
                     // Only the one selected scale is written, so every run replaces the whole
                     // scale list in dhip.ini.
-                    strList.Add(barCode.IP + "\t"
-                        + barCode.Type);
+                    strList.Add(barCodeItem.IP + "\t"
+                        + barCodeItem.Type);
                     foreach (string str in strList)
                     {
                         writer.WriteLine(str);
@@ -225,7 +224,7 @@ namespace DrasaRia.BarCodeComm
                         {
                             // Trimming removes the leading tabs of the help lines. Every line
                             // still counts toward the 6 skipped lines.
-                            str = str.Trim().ToString();
+                            str = str.Trim();
                             string[] strArray = str.Split(new String[] { "\t" }, StringSplitOptions.None);
                             if (strArray.Count() > 1)
                             {

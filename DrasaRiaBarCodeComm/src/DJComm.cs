@@ -195,9 +195,8 @@ namespace DrasaRia.BarCodeComm
             // Rebuilds the list each call, so DeviceCallBack only finds scales from the latest
             // call.
             Lstbar = new List<BarList>();
-            var BarList = BarCode;
             CheckHost = CheckDeviceInfo;
-            BarList.SortNo = 1;
+            BarCode.SortNo = 1;
             // Resets to the default path each call so a file given on an earlier call is not
             // reused.
             BarCodeFileName = Application.StartupPath + "\\BarCode\\BarCode.txt";
@@ -205,7 +204,7 @@ namespace DrasaRia.BarCodeComm
             {
                 BarCodeFileName = BarCodefile;
             }
-            Lstbar.Add(BarList);
+            Lstbar.Add(BarCode);
             try
             {
                 Lstbar.ForEach(delegate (BarList bar)
@@ -245,19 +244,18 @@ namespace DrasaRia.BarCodeComm
                     TASSDKDeviceInfo Info = new TASSDKDeviceInfo();
                     // Queries the device again just before sending so the task uses the address,
                     // port and protocol the scale itself reports.
-                    if (DJComm.AclasSDK_GetDevicesInfo(bar.IAddr, 0, 0, ref Info))
+                    if (DJComm.AclasSDK_GetDevicesInfo(bar.IAddr, 0, ASSDK_ProtocolType_None, ref Info))
                     {
-                        // A protocol type of 0 (None) means the scale answered but was not
+                        // A protocol type of None means the scale answered but was not
                         // recognised, so the transfer is abandoned.
-                        if (Info.ProtocolType == 0)
+                        if (Info.ProtocolType == ASSDK_ProtocolType_None)
                         {
                             bar.Completion = "设备无法识别！";
                             this.isDowningFalse();
                             return;
                         }
 
-                        // Despite the name this is the SDK data type, not a protocol type.
-                        uint ProtocolType = (uint)(IsPLUOrKey ? 0 : 3);
+                        uint dataType = (uint)(IsPLUOrKey ? ASSDK_DataType_PLU : ASSDK_DataType_HotKey);
                         var fileName = IsPLUOrKey ? BarCodeFileName : HotKeyFileName;
 
                         // Boxes the address and pins it behind a handle so native code can hand it
@@ -267,8 +265,8 @@ namespace DrasaRia.BarCodeComm
 
 
                         // Returns without waiting; completion is reported only through OnProgress.
-                        // Data type is 0 (PLU) for weighed items and 3 (HotKey) otherwise.
-                        DJComm.AclasSDK_ExecTaskA(Info.Addr, Info.Port, Info.ProtocolType, 0, ProtocolType, fileName, OnProgress, lpUserData);
+                        // Data type is PLU for weighed items and HotKey otherwise.
+                        DJComm.AclasSDK_ExecTaskA(Info.Addr, Info.Port, Info.ProtocolType, ASSDK_ProcType_Down, dataType, fileName, OnProgress, lpUserData);
 
                         Log.SaveLogByElec("条码秤" + bar.IP + "已传称！");
                     }
@@ -302,23 +300,23 @@ namespace DrasaRia.BarCodeComm
                 {
                     return 0;
                 }
-                dwHost += Convert.ToUInt32(part << (3 - i) * 8);
+                dwHost += part << (3 - i) * 8;
             }
             return dwHost;
         }
 
         public static string MakeDWordToHost(uint ihost)
         {
-            string dwHost = "";
+            string strHost = "";
 
             for (int i = 0; i < 4; i++)
             {
-                dwHost = ihost % 256 + "." + dwHost;
+                strHost = ihost % 256 + "." + strHost;
                 ihost = ihost / 256;
             }
 
             // Drops the trailing dot left by the first pass.
-            return dwHost.Substring(0, dwHost.Length - 1);
+            return strHost.Substring(0, strHost.Length - 1);
         }
 
         public static readonly object PingObj = new object();
@@ -350,7 +348,7 @@ namespace DrasaRia.BarCodeComm
                     {
                         //初始化设备
                         TASSDKDeviceInfo Info = new TASSDKDeviceInfo();
-                        if (DJComm.AclasSDK_GetDevicesInfo(bar.IAddr, 0, 0, ref Info))
+                        if (DJComm.AclasSDK_GetDevicesInfo(bar.IAddr, 0, ASSDK_ProtocolType_None, ref Info))
                         {
                             bar.State = true;
                             bar.Completion =$"初始化设备{bar.IP}成功";
@@ -395,19 +393,19 @@ namespace DrasaRia.BarCodeComm
             // transfer's last callback (success or error, not progress) frees the handle.
             var gchHandle = GCHandle.FromIntPtr(lpUserData);
             uint ihost = (uint)gchHandle.Target;
-            if (nErrorCode != 1)
+            if (nErrorCode != ASSDK_Err_Progress)
                 gchHandle.Free();
             switch (nErrorCode)
             {
                 // Success and every error code (terminate, protocol errors ...) end the transfer
-                // and clear the busy flag; progress (1) is ignored.
-                case 0:
+                // and clear the busy flag; progress is ignored.
+                case ASSDK_Err_Success:
                     // Static callback reaches the instance through Comm, which is set only by
                     // LoadAclasSDK, so that must run before any transfer.
                     Comm.isDowningFalse();
                     Log.SaveLogByElec("下发成功！");
                     break;
-                case 1:
+                case ASSDK_Err_Progress:
                     break;
                 default:
                     Comm.isDowningFalse();
@@ -438,9 +436,9 @@ namespace DrasaRia.BarCodeComm
                         // Waits at most 3000 ms; a timeout gives a non-success status and NetState
                         // false.
                         var reply = myPing.Send(bar.IP, 3000);
-                        // IPStatus.Success is 0, so NetState is true only on a successful reply.
-                        bar.NetState = ((int)reply.Status==0?1:0) == 1;
-                        bar.Completion += (int)reply.Status == 0 ? "成功" : "失败";
+                        // NetState is true only on a successful reply.
+                        bar.NetState = reply.Status == IPStatus.Success;
+                        bar.Completion += reply.Status == IPStatus.Success ? "成功" : "失败";
                     }
                 }
                 catch {
