@@ -212,7 +212,7 @@ VALUES(@id,@storeId,@salesId,@salesTime,@salesDate,@printItemName,@printTitle,@p
                     DataRow dr = ds.Tables[0].Rows[0];
                     // An empty table still returns one row whose value is DBNull. This check turns
                     // that case into a null result.
-                    if (dr["LogDate"] != (object)DBNull.Value)
+                    if (dr["LogDate"] != DBNull.Value)
                     {
                         // .Date drops any time part, so callers compare whole days only. Text that
                         // cannot be parsed is caught below and also gives null.
@@ -243,7 +243,7 @@ VALUES(@id,@storeId,@salesId,@salesTime,@salesDate,@printItemName,@printTitle,@p
                 if (ds != null && ds.Tables[0] != null && ds.Tables[0].Rows.Count > 0)
                 {
                     DataRow dr = ds.Tables[0].Rows[0];
-                    if (dr["LogDate"] != (object)DBNull.Value)
+                    if (dr["LogDate"] != DBNull.Value)
                     {
                         dtResult = DateTime.Parse(dr["LogDate"].ToString()).Date;
                     }
@@ -701,7 +701,7 @@ VALUES(@id,@storeId,@posId,@docType,@docId,@docNo,@ycContent,@ycStatus,@remark,@
                 // bound only when its clause was appended.
                 string sqlQueryCount = string.Format(" select count(1) from  POS_BusinessOrder where 1=1 {0};", sqlWhere);
                 //count
-                object objectCount = LogHelper.GetInstance().GetSQLHelper().ExecuteScalar(sqlQueryCount.ToString(), GetOrderWhereParameters(orderId, businessType));
+                object objectCount = LogHelper.GetInstance().GetSQLHelper().ExecuteScalar(sqlQueryCount, GetOrderWhereParameters(orderId, businessType));
                 if (objectCount != null)
                 {
                     count = Convert.ToInt32(objectCount);
@@ -766,7 +766,7 @@ VALUES(@id,@storeId,@posId,@docType,@docId,@docNo,@ycContent,@ycStatus,@remark,@
             parameters[2].Value = OrderNo ?? string.Empty;
             try
             {
-                DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteNonQuery(sqlQery.ToString(), parameters);
+                DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteNonQuery(sqlQery, parameters);
             }
             catch
             {
@@ -794,7 +794,7 @@ VALUES(@id,@storeId,@posId,@docType,@docId,@docNo,@ycContent,@ycStatus,@remark,@
             parameters[2].Value = OrderNo ?? string.Empty;
             try
             {
-                DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteNonQuery(sqlQery.ToString(), parameters);
+                DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteNonQuery(sqlQery, parameters);
             }
             catch
             {
@@ -826,7 +826,7 @@ VALUES(@id,@storeId,@posId,@docType,@docId,@docNo,@ycContent,@ycStatus,@remark,@
             parameters[3].Value = OrderNo ?? string.Empty;
             try
             {
-                DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteNonQuery(sqlQery.ToString(), parameters);
+                DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteNonQuery(sqlQery, parameters);
             }
             catch
             {
@@ -867,7 +867,7 @@ VALUES(@id,@storeId,@posId,@docType,@docId,@docNo,@ycContent,@ycStatus,@remark,@
             parameters[6].Value = payCode ?? string.Empty;
             try
             {
-                DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteNonQuery(sqlQery.ToString(), parameters);
+                DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteNonQuery(sqlQery, parameters);
             }
             catch
             {
@@ -1031,10 +1031,10 @@ VALUES(@id,@storeId,@posId,@docType,@docId,@docNo,@ycContent,@ycStatus,@remark,@
                 }
                 else
                 {
-                    sqlQery = string.Format("delete from POS_BusinessOrder WHERE BusinessType='Pay' OR BusinessType='YuPay';");
+                    sqlQery = "delete from POS_BusinessOrder WHERE BusinessType='Pay' OR BusinessType='YuPay';";
                 }
 
-                DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteNonQuery(sqlQery.ToString(), parameters);
+                DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteNonQuery(sqlQery, parameters);
             }
             catch (Exception ex)
             {
@@ -1055,7 +1055,7 @@ VALUES(@id,@storeId,@posId,@docType,@docId,@docNo,@ycContent,@ycStatus,@remark,@
             List<BusinessOrder> listOrder = new List<BusinessOrder>();
             try
             {
-                string sqlQery = string.Format("SELECT OrderId,OrderNo,PayChannel,PayReturnNo,PayCode,OrderAmt,BusinessContent,CreatedTime,Id,OnlinePay,PayName,BusinessType,PayInfo,BusinessStatus,OrderStatus,CreatedBy FROM POS_BusinessOrder WHERE BusinessType='Pay' ");
+                string sqlQery = "SELECT OrderId,OrderNo,PayChannel,PayReturnNo,PayCode,OrderAmt,BusinessContent,CreatedTime,Id,OnlinePay,PayName,BusinessType,PayInfo,BusinessStatus,OrderStatus,CreatedBy FROM POS_BusinessOrder WHERE BusinessType='Pay' ";
                 System.Data.SQLite.SQLiteParameter[] parameters = null;
 
                 // orderId takes priority. strDate is applied only when orderId is empty, and with
@@ -1081,7 +1081,7 @@ VALUES(@id,@storeId,@posId,@docType,@docId,@docNo,@ycContent,@ycStatus,@remark,@
                 }
                 else
                 {
-                    sqlQery += string.Format(" ORDER BY CreatedTime desc");
+                    sqlQery += " ORDER BY CreatedTime desc";
                 }
                 DataSet ds = DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteDataSet(sqlQery, parameters);
                 if (ds != null && ds.Tables[0] != null && ds.Tables[0].Rows.Count > 0)
@@ -1113,7 +1113,7 @@ VALUES(@id,@storeId,@posId,@docType,@docId,@docNo,@ycContent,@ycStatus,@remark,@
             List<BusinessOrder> listOrder = new List<BusinessOrder>();
             try
             {
-                string sqlQery = string.Format("SELECT OrderId,OrderNo,PayChannel,PayReturnNo,PayCode,OrderAmt,BusinessContent,CreatedTime,Id,OnlinePay,PayName,BusinessType,PayInfo,BusinessStatus,OrderStatus,CreatedBy FROM POS_BusinessOrder WHERE BusinessType='Refund' ");
+                string sqlQery = "SELECT OrderId,OrderNo,PayChannel,PayReturnNo,PayCode,OrderAmt,BusinessContent,CreatedTime,Id,OnlinePay,PayName,BusinessType,PayInfo,BusinessStatus,OrderStatus,CreatedBy FROM POS_BusinessOrder WHERE BusinessType='Refund' ";
                 System.Data.SQLite.SQLiteParameter[] parameters = null;
 
                 // The same rule as GetBusinessOrder applies: an empty orderId returns every
@@ -1127,7 +1127,7 @@ VALUES(@id,@storeId,@posId,@docType,@docId,@docNo,@ycContent,@ycStatus,@remark,@
                 }
                 else
                 {
-                    sqlQery += string.Format(" ORDER BY CreatedTime desc");
+                    sqlQery += " ORDER BY CreatedTime desc";
                 }
                 DataSet ds = DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteDataSet(sqlQery, parameters);
                 if (ds != null && ds.Tables[0] != null && ds.Tables[0].Rows.Count > 0)
@@ -1191,7 +1191,7 @@ VALUES(@id,@storeId,@posId,@docType,@docId,@docNo,@ycContent,@ycStatus,@remark,@
             try
             {
                 //2016016 閲戞殩绾嶈娆惧垹闄ょ瑪璁板綍
-                 string sqlQery = string.Format("SELECT COUNT(*) FROM POS_BusinessOrder WHERE BusinessType='Pay' OR BusinessType='YuPay'");
+                 string sqlQery = "SELECT COUNT(*) FROM POS_BusinessOrder WHERE BusinessType='Pay' OR BusinessType='YuPay'";
                 object objSum = DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteScalar(sqlQery, null);
                 if (objSum == null)
                 {
@@ -1223,7 +1223,7 @@ VALUES(@id,@storeId,@posId,@docType,@docId,@docNo,@ycContent,@ycStatus,@remark,@
             parameters[1].Value = OrderNo ?? string.Empty;
             try
             {
-                DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteNonQuery(sqlQery.ToString(), parameters);
+                DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteNonQuery(sqlQery, parameters);
             }
             catch
             {
@@ -1249,7 +1249,7 @@ VALUES(@id,@storeId,@posId,@docType,@docId,@docNo,@ycContent,@ycStatus,@remark,@
             parameters[1].Value = OrderId ?? string.Empty;
             try
             {
-                DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteNonQuery(sqlQery.ToString(), parameters);
+                DrasaRia.TData.LogHelper.GetInstance().GetSQLHelper().ExecuteNonQuery(sqlQery, parameters);
             }
             catch
             {
