@@ -139,16 +139,16 @@ namespace StartPos
                 try
                 {
 
-                    string tempFile = GetFilePath(INiFilePath);
-                    if (!Directory.Exists(tempFile))
+                    string configPath = GetFilePath(INiFilePath);
+                    if (!Directory.Exists(configPath))
                     {
-                        Directory.CreateDirectory(tempFile);
+                        Directory.CreateDirectory(configPath);
                     }
-                    string tempPath = GetFullPath(INiFilePath, IniFileName);
-                    FileInfo fi = new FileInfo(tempPath);
+                    string iniFileFullPath = GetFullPath(INiFilePath, IniFileName);
+                    FileInfo fi = new FileInfo(iniFileFullPath);
                     if (!fi.Exists)
                     {
-                        StreamWriter sw = new StreamWriter(tempPath, false, Encoding.Default);
+                        StreamWriter sw = new StreamWriter(iniFileFullPath, false, Encoding.Default);
 
                         sw.Write("");
                         sw.Close();
